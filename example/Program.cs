@@ -1,4 +1,4 @@
-// Does the engine's part for one MoreGameButton: 20 s of 0.1 s frames, enough for the icons to wrap
+// Does the engine's part for one MoreGameButton: 21 s of 0.1 s frames, enough for the icons to wrap
 // round, and one tap once it shows.
 using System;
 using UnityEngine;
@@ -14,7 +14,7 @@ foreach (var (name, unityEvent) in new[] { ("OnMouseDown", button.OnMouseDown), 
     ("OnMouseClick", button.OnMouseClick), ("OnMoreGameAppear", button.OnMoreGameAppear), ("OnMoreGameDisappear", button.OnMoreGameDisappear) })
     unityEvent.AddListener(() => Console.WriteLine(name));
 
-for (int frame = 1; frame <= 200; frame++)
+for (int frame = 1; frame <= 210; frame++)
 {
     // The event system taps it once, as it turns into a raycast target.
     bool tap = !image.raycastTarget;
