@@ -25,9 +25,11 @@ for (int frame = 1; frame <= 210; frame++)
         button.OnPointerUp(null);
         button.OnPointerClick(null);
     }
-    RectTransform icon = buttonObject.transform.Find("Icon") as RectTransform;
     if (frame % 10 == 1)
+    {
+        RectTransform icon = buttonObject.transform.Find("Icon") as RectTransform;
         Console.WriteLine($"{frame / 10.0} s: {(image.color.a > 0 ? "shown" : "hidden")} at {image.rectTransform.anchoredPosition}, size {image.rectTransform.sizeDelta}, " + (icon ? "icon " + icon.sizeDelta : "no icon"));
+    }
 }
 
 Texture2D texture = image.sprite?.texture;
