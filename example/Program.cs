@@ -1,6 +1,5 @@
 // Does the engine's part for one MoreGameButton: 21 s of 0.1 s frames, enough for the icons to wrap
 // round, and one tap once it shows.
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,9 +1,5 @@
 // Stand-in for the native more-games plugin, a cross-promotion ad service: its "downloaded" images
 // are the files of the folder that the setting MORE_GAME_DIR names.
-using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using UnityEngine;
 
 public class MoreGame

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine, continued: the UI, event and event-system members that src/ calls.
-using System;
 
 namespace UnityEngine.UI
 {

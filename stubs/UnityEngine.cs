@@ -1,10 +1,6 @@
 // Stand-in for the Unity engine: only the members that src/ calls, plus UnityPlayer, a small frame
 // driver that does the engine's part (Start, coroutines, the native plugins' messages).
-using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Reflection;
 using StbImageSharp;
 using UnityEngine.Events;
@@ -23,7 +19,6 @@ public record struct Vector2(float x, float y)
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
     public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
     public static Vector2 operator /(Vector2 a, float d) => a * (1 / d);
-    public override string ToString() => $"({x}, {y})";
 }
 
 public record struct Vector3(float x, float y, float z) { public static Vector3 one => new(1, 1, 1); }
