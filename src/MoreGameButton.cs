@@ -78,13 +78,15 @@ public class MoreGameButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     }
 
     private int m_iconIndex = 0;
+    private IEnumerator m_changeIcons = null;
     void OnMoreGameDownloadImagesFinished(string message)
     {
         UpdateButtonTexture();
         if (!isSmall)
         {
-            this.StopCoroutine(ChangeIcons());
-            this.StartCoroutine(ChangeIcons());
+            if (m_changeIcons != null)
+                this.StopCoroutine(m_changeIcons);
+            this.StartCoroutine(m_changeIcons = ChangeIcons());
         }
     }
 
@@ -141,8 +143,11 @@ public class MoreGameButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             imagePath = "file://" + imagePath.Replace("//", "/");
             this.StartCoroutine(LoadAndReplaceImage(imagePath, m_Image, () =>
             {
-                m_Image.raycastTarget = true;
-                m_Image.color = Color.white;
+                if (m_Image.sprite)
+                {
+                    m_Image.raycastTarget = true;
+                    m_Image.color = Color.white;
+                }
             }));
         }
         else
@@ -183,7 +188,7 @@ public class MoreGameButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             if (m_Image.sprite == null)
             {
                 string imagePath = PluginManager.Instance.moreGame.getButtonImagePath();
-                if (imagePath.Length > 0)
+                if (!string.IsNullOrEmpty(imagePath))
                 {
                     imagePath = "file://" + imagePath.Replace("//", "/");
                     this.StartCoroutine(LoadAndReplaceImage(imagePath, m_Image, () =>
@@ -220,7 +225,7 @@ public class MoreGameButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             // Each cycle lasts about 6.3 s. The next one runs as a fresh coroutine rather than a
             // loop.
             yield return new WaitForSeconds(6);
-            this.StartCoroutine(ChangeIcons());
+            this.StartCoroutine(m_changeIcons = ChangeIcons());
         }
     }
 

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -89,6 +86,8 @@ public class MoreGameButtonTests : IDisposable
         Assert.Equal(40, Icon.rectTransform.sizeDelta.x);
         Run(65);
         Assert.Equal(30, Icon.rectTransform.sizeDelta.x);
+        // A repeated message restarts the turn.
+        PluginManager.Instance.moreGame.refresh();
         Run(65);
         Assert.Equal(50, Icon.rectTransform.sizeDelta.x);
     }
