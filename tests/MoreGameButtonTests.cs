@@ -5,7 +5,7 @@ using Xunit;
 // Runs MoreGameButton as the stand-in engine does, on the example's images.
 public class MoreGameButtonTests : IDisposable
 {
-    readonly GameObject m_Object = new GameObject("MoreGameButton");
+    readonly GameObject m_Object = new("MoreGameButton");
     readonly Image m_Image;
     readonly MoreGameButton m_Button;
     readonly List<string> m_Events = new();
@@ -20,7 +20,7 @@ public class MoreGameButtonTests : IDisposable
             unityEvent.AddListener(() => m_Events.Add(name));
     }
 
-    // Also delivers what the plugin still has queued, to nobody.
+    // Also drops the plugin's queued messages.
     public void Dispose()
     {
         UnityEngine.Object.DestroyImmediate(m_Object);
@@ -123,7 +123,7 @@ public class MoreGameButtonTests : IDisposable
         m_Button.clickSound = new AudioClip { name = "click.wav" };
         Run(3);
         TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
+        StringWriter output = new();
         Console.SetOut(output);
         m_Button.OnPointerClick(null);
         Console.SetOut(console);
