@@ -232,7 +232,7 @@ public class MoreGameButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     /// <summary>
     /// Loads a local file into the Image's sprite, replacing the old one, then runs the callback.
     /// </summary>
-    IEnumerator LoadAndReplaceImage(string url, Image sr, Action callBack = null)
+    IEnumerator LoadAndReplaceImage(string url, Image target, Action callBack = null)
     {
         WWW www = new WWW(url);
         yield return www;
@@ -241,18 +241,18 @@ public class MoreGameButton : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             Texture2D image = www.textureNonReadable;
             if (image != null)
             {
-                if (sr.sprite && sr.sprite.texture)
+                if (target.sprite && target.sprite.texture)
                 {
                     // Sprites and textures made at runtime are not freed with the Image, so the
                     // old pair is destroyed before replacing it. Without this, every icon swap
                     // would leak a texture.
-                    DestroyImmediate(sr.sprite.texture, false);
-                    DestroyImmediate(sr.sprite, false);
+                    DestroyImmediate(target.sprite.texture, false);
+                    DestroyImmediate(target.sprite, false);
                 }
-                sr.sprite = Sprite.Create(image, new Rect(0f, 0f, image.width, image.height), Vector2.one * 0.5f, 100, 0, SpriteMeshType.FullRect);
-                sr.SetNativeSize();
+                target.sprite = Sprite.Create(image, new Rect(0f, 0f, image.width, image.height), Vector2.one * 0.5f, 100, 0, SpriteMeshType.FullRect);
+                target.SetNativeSize();
                 // Halves the native size, so a 240x120 image ends up 120x60.
-                sr.rectTransform.sizeDelta = sr.rectTransform.sizeDelta / 2f;
+                target.rectTransform.sizeDelta = target.rectTransform.sizeDelta / 2f;
             }
         }
         www.Dispose();
